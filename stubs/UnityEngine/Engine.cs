@@ -82,6 +82,7 @@ namespace UnityEngine {
             Resume(true);
             foreach (var o in doomed.ToList()) {
                 if (o is GameObject go && !go.destroyed) {
+                    Say(go.name + ": gone");
                     Remove(go);
                 }
             }

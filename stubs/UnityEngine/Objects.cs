@@ -91,6 +91,9 @@ namespace UnityEngine {
         public bool activeSelf => active;
         public bool activeInHierarchy => active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
+        /// <summary>The first active object of that name.</summary>
+        public static GameObject Find(string name) => Engine.objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy);
+
         public T AddComponent<T>() where T : Component, new() {
             var component = new T { gameObject = this };
             components.Add(component);
