@@ -84,7 +84,7 @@ public static class Scenes {
         var guard = Bystander(cultist.worlds[1], "Guard", 50f, (Action.Jump, Reaction.GetStomped, 0f), (Action.Chant, Reaction.Yell, 0.3f));
         Bystander(cultist.worlds[1], "Merchant", 30f, (Action.Grab, Reaction.GiveCultistItem, 0.5f), (Action.ProduceKnife, Reaction.ExitScene, 1f));
         var dog = Bystander(cultist.worlds[1], "Dog", 20f, (Action.Kneel, Reaction.Wave, 0f), (Action.Hit, Reaction.Die, 0.5f));
-        dog.reactions[1].thisNeedsToBeNonReacting = guard;
+        dog.reactions[0].thisNeedsToBeNonReacting = dog.reactions[1].thisNeedsToBeNonReacting = guard;
         Bystander(cultist.worlds[2], "Skeleton", 40f, (Action.Jump, Reaction.FallApart, 0.3f), (Action.Hit, Reaction.Die, 0.5f));
         Bystander(cultist.worlds[2], "Monk", 60f, (Action.Grab, Reaction.GiveCultistItem, 0.5f), (Action.Pirouette, Reaction.ExitScene, 0.5f));
         Bystander(cultist.worlds[2], "Fan", 8f, (Action.RaiseHands, Reaction.PaskaTuuletin, 0.8f)).transform.localPosition = new Vector3(8f, 90f, 0f);
