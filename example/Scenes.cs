@@ -50,9 +50,9 @@ public static class Scenes {
         }).ToList();
         cultist.actionSlots = Enumerable.Range(0, 5).Select(i => Slot(camera, "ActionSlot" + i, -60f + 30f * i, -60f)).ToList();
         cultist.draftSlots = Enumerable.Range(0, 3).Select(i => Slot(camera, "DraftSlot" + i, -30f + 30f * i, 0f)).ToList();
-        cultist.organizeBar = Child(camera, "OrganizeBar", -40f, 60f).AddComponent<Image>();
-        cultist.organizeBar2 = Child(camera, "OrganizeBar2", 40f, 60f).AddComponent<Image>();
         cultist.hourGlass = Child(camera, "Hourglass", 0f, 60f);
+        cultist.organizeBar = Child(cultist.hourGlass, "OrganizeBar", -40f, 0f).AddComponent<Image>();
+        cultist.organizeBar2 = Child(cultist.hourGlass, "OrganizeBar2", 40f, 0f).AddComponent<Image>();
         cultist.itemAnchor = Child(cultistObject, "ItemAnchor", 0f, 12f).transform;
         var props = new GameObject("Props");
         props.SetActive(false);

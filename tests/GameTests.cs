@@ -35,7 +35,8 @@ public class GameTests {
     }
 
     static void RunUntil(System.Func<bool> done) {
-        while (!done()) {
+        for (var frames = 0; !done(); frames++) {
+            Assert.True(frames < 900, "still waiting after 30 seconds");
             Engine.Frame();
         }
     }
@@ -164,8 +165,12 @@ public class GameTests {
             Assert.Equal(1, Count("Cultist: chant"));
             Assert.Equal(stage == 0 ? 1 : 0, Count("Priest: start_yelling"));
             Assert.Equal(stage == 1 ? 1 : 0, Count("Guard: start_yelling"));
+            Assert.Equal(stage == 0 ? 1 : 0, Count("Priest: get_stabbed"));
             Engine.Run(2f);
-            Assert.Equal(stage < 2, stage < 2 && c.worlds[stage + 1].activeSelf && GameBehaviour.currentCoreGameState == GameBehaviour.CoreGameState.Organize);
+            if (stage < 2) {
+                Assert.True(c.worlds[stage + 1].activeSelf);
+                Assert.Equal(GameBehaviour.CoreGameState.Organize, GameBehaviour.currentCoreGameState);
+            }
         }
         Assert.Equal(State.GameOver, GameBehaviour.currentGameState);
     }
