@@ -574,12 +574,16 @@ public class Cultist : GameBehaviour {
 
     void Flee(ActionTarget target) {
         // Ends the stage early, counting it only when fewer than four actions have run; otherwise
-        // the same world index is reactivated.
+        // the same world index is reactivated. Past the last world the game ends.
         if (currentAction < 4) {
             completedStages++;
         }
-        worlds[completedStages].SetActive(true);
-        SetCoreGameState(CoreGameState.Organize);
+        if (completedStages >= worlds.Count) {
+            SetGameState(GameState.GameOver);
+        } else {
+            worlds[completedStages].SetActive(true);
+            SetCoreGameState(CoreGameState.Organize);
+        }
     }
 
     public static void FleeTheScene(ActionTarget target) {

@@ -28,19 +28,19 @@ public class GameBehaviour : MonoBehaviour {
         currentGameState = newState;
         switch (newState) {
             case GameState.PickActions:
-                // Handlers may disable or enable behaviours, which changes allBehaviours during
-                // this loop and makes enumeration throw.
-                foreach (var behaviour in allBehaviours) {
+                // Handlers may disable or enable behaviours, which changes allBehaviours, so each
+                // loop runs over a copy.
+                foreach (var behaviour in allBehaviours.ToArray()) {
                     behaviour.StartPickActions();
                 }
                 break;
             case GameState.Core:
-                foreach (var behaviour in allBehaviours) {
+                foreach (var behaviour in allBehaviours.ToArray()) {
                     behaviour.StartCore();
                 }
                 break;
             case GameState.GameOver:
-                foreach (var behaviour in allBehaviours) {
+                foreach (var behaviour in allBehaviours.ToArray()) {
                     behaviour.StartGameOver();
                 }
                 break;
@@ -55,12 +55,12 @@ public class GameBehaviour : MonoBehaviour {
         currentCoreGameState = newCore;
         switch (currentCoreGameState) {
             case CoreGameState.Organize:
-                foreach (var behaviour in allBehaviours) {
+                foreach (var behaviour in allBehaviours.ToArray()) {
                     behaviour.StartCoreOrganize();
                 }
                 break;
             case CoreGameState.Execute:
-                foreach (var behaviour in allBehaviours) {
+                foreach (var behaviour in allBehaviours.ToArray()) {
                     behaviour.StartCoreExecute();
                 }
                 break;

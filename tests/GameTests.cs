@@ -78,8 +78,14 @@ public class GameTests {
         Assert.Contains(Engine.log, l => l.StartsWith("DraftSlot0: "));
     }
 
+    /// <summary>A behaviour whose entry into play hides its own object.</summary>
+    class HiddenWhenPlayStarts : GameBehaviour {
+        public override void StartCore() => gameObject.SetActive(false);
+    }
+
     [Fact]
     public void FivePicksFillTheActionSlotsThenPlayStartsInWorldZero() {
+        new GameObject("Hidden").AddComponent<HiddenWhenPlayStarts>();
         var picked = DraftFive();
         var c = cultist;
         Assert.Equal(picked, c.actionList.Select(a => a.ToString()));
@@ -91,6 +97,7 @@ public class GameTests {
         Assert.True(c.worlds[0].activeSelf);
         Assert.False(c.worlds[1].activeSelf);
         Assert.True(c.otherCultists.All(o => o == null));
+        Assert.DoesNotContain(Engine.log, l => l.Contains("Exception"));
     }
 
     [Fact]
@@ -111,6 +118,7 @@ public class GameTests {
     [Fact]
     public void OrganizingMovesTheCursorWithinTheListSwapsAndDeselectsThenExecutes() {
         var c = StartPlay();
+        c.hourGlass.AddComponent<GameBehaviour>();
         var slots = c.actionSlots.ToList();
         var actions = c.actionList.ToList();
         var positions = slots.Select(s => s.transform.localPosition).ToList();
@@ -150,6 +158,7 @@ public class GameTests {
         Assert.Equal(GameBehaviour.CoreGameState.Organize, GameBehaviour.currentCoreGameState);
         Engine.Run(0.4f);
         Assert.Equal(GameBehaviour.CoreGameState.Execute, GameBehaviour.currentCoreGameState);
+        Assert.DoesNotContain(Engine.log, l => l.Contains("Exception"));
     }
 
     [Fact]
@@ -200,6 +209,12 @@ public class GameTests {
         Assert.Equal(1, Count("Dog: get_stabbed"));
         Assert.Equal(0, Count("Guard: start_yelling"));
         Assert.Equal(0, Count("Priest: start_yelling"));
+
+        // A flight in the last world before its fourth action ends the game.
+        Organize(Action.Chant, Action.Kneel, Action.Jump, Action.Hit, Action.Grab);
+        Engine.Run(2.2f);
+        Cultist.FleeTheScene(GameObject.Find("Monk").GetComponent<ActionTarget>());
+        Assert.Equal(State.GameOver, GameBehaviour.currentGameState);
     }
 
     [Fact]
