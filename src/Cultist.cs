@@ -458,7 +458,7 @@ public class Cultist : GameBehaviour {
     }
 
     IEnumerator HitTheFan(ActionTarget item, float t) {
-        yield return new WaitForSeconds(1f);
+        yield return new WaitForSeconds(t);
         Destroy(item.gameObject);
     }
 
