@@ -136,7 +136,7 @@ public class Cultist : GameBehaviour {
     public AudioClip uiSound1;
 
     protected override void UpdatePickActions() {
-        // Input is ignored once five actions are chosen, while the SCore transition runs.
+        // Input is ignored once five actions are chosen, while StartCoreAfterApocalypse runs.
         if (actionList.Count >= 5) {
             return;
         }
@@ -221,7 +221,7 @@ public class Cultist : GameBehaviour {
             actionSlots[i].SetContent(GetSprite(actionList[i]));
         }
         if (actionList.Count == 5) {
-            StartCoroutine(SCore());
+            StartCoroutine(StartCoreAfterApocalypse());
         } else {
             Draft();
         }
@@ -231,7 +231,7 @@ public class Cultist : GameBehaviour {
     /// Intro cut: the other cultists are removed after the apocalypse trigger, then play starts in
     /// world 0.
     /// </summary>
-    IEnumerator SCore() {
+    IEnumerator StartCoreAfterApocalypse() {
         yield return new WaitForSeconds(1f);
         startScene.SetTrigger("apocalypse");
         yield return new WaitForSeconds(0.7f);

@@ -6,10 +6,10 @@ public class GameStateManager : GameBehaviour {
     void Start() {
         // State None makes nothing update for the first five seconds before drafting starts.
         SetGameState(GameState.None);
-        StartCoroutine(StartStuff());
+        StartCoroutine(StartPickActionsAfterDelay());
     }
 
-    IEnumerator StartStuff() {
+    IEnumerator StartPickActionsAfterDelay() {
         yield return new WaitForSeconds(5f);
         SetGameState(GameState.PickActions);
     }
