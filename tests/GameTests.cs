@@ -5,7 +5,7 @@ using Xunit;
 using Action = Cultist.CultistAction;
 using State = GameBehaviour.GameState;
 
-/// <summary>The game's jobs, played through the example's scenes and the engine's frame loop.</summary>
+/// <summary>The game, played through the example's scenes and the engine's frame loop.</summary>
 public class GameTests {
     public GameTests() {
         Scenes.Register();
